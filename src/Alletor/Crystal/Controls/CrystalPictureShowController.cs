@@ -633,7 +633,7 @@ namespace Alletor.Crystal.Controls {
                 return;
 
             double zoom = _viewerMain.ZoomFactor;
-            int i = 0;
+            int i = -1;
             foreach (double zoomLevel in _zoomFactorFloatItems)
             {
                 ++i;

@@ -1,0 +1,10 @@
+namespace Alletor.Crystal.Controls
+{
+    public enum CrystalViewMode
+    {
+        ThumbView,
+        ImageView,
+        SlideShowMode,
+        FullScreenView
+    }
+}

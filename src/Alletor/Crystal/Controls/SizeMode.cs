@@ -1,0 +1,8 @@
+namespace Alletor.Crystal.Controls
+{
+    public enum SizeMode
+    {
+        Scrollable,
+        RatioStretch
+    }
+}
