@@ -9,7 +9,8 @@ using Alletor.Crystal.Tools;
 namespace Alletor.Crystal.Controls
 {
     /// <summary>
-    /// Collects the images of a folder and its subfolders, and makes their thumbnails on a background thread.
+    /// Collects the images of a folder and its subfolders, each folder that holds some under its own
+    /// header, and makes their thumbnails on a background thread.
     /// </summary>
     [System.ComponentModel.ToolboxItem(false)]
     public class CrystalFileCollector : CrystalCollector
@@ -34,7 +35,7 @@ namespace Alletor.Crystal.Controls
 
         protected bool CollectModelImages(CrystalGroupItem groupItem)
         {
-            int imageCount = AddGroup(groupItem, true);
+            int imageCount = AddGroup(groupItem);
             GridView.RefreshView();
 
             _stopThumbnails = false;
@@ -44,7 +45,7 @@ namespace Alletor.Crystal.Controls
             return imageCount > 0;
         }
 
-        private int AddGroup(CrystalGroupItem groupItem, bool alwaysAdd)
+        private int AddGroup(CrystalGroupItem groupItem)
         {
             List<string> files = new List<string>();
             foreach (string file in Directory.GetFiles(groupItem.ImageLocation))
@@ -54,7 +55,7 @@ namespace Alletor.Crystal.Controls
             }
             files.Sort(StringComparer.OrdinalIgnoreCase);
 
-            if (alwaysAdd || files.Count > 0)
+            if (files.Count > 0)
                 GridModel.Add(groupItem);
             foreach (string file in files)
                 GridModel.Add(new CrystalImageItem(file));
@@ -66,7 +67,7 @@ namespace Alletor.Crystal.Controls
             {
                 CrystalGroupItem subGroup = new CrystalGroupItem();
                 subGroup.ImageLocation = folder;
-                imageCount += AddGroup(subGroup, false);
+                imageCount += AddGroup(subGroup);
             }
             return imageCount;
         }
