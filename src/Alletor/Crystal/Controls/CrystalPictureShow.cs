@@ -131,6 +131,17 @@ namespace Alletor.Crystal.Controls
             _slideShowItem = item;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _slideShowTimer.Dispose();
+                if (_trackerForm != null)
+                    _trackerForm.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         public void SetupTrackerWindow()
         {
             _trackerForm = new CrystalTrackerForm();
