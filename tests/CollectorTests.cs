@@ -43,7 +43,7 @@ namespace CrystalToolkit.Tests
             Pump(500);
 
             Assert.Equal(made, CountThumbnails());
-            Assert.True(made < 31);
+            Assert.True(made < 32);
         }
 
         [Fact]

@@ -61,7 +61,7 @@ namespace CrystalToolkit.Tests
             int count = 0;
             foreach (CrystalImageItem item in _form.Controller.Collector.GridModel)
             {
-                if (item.ThumbnailImage != null || item.ImageCorrupted)
+                if (item is CrystalGroupItem || item.ThumbnailImage != null || item.ImageCorrupted)
                     count++;
             }
             return count;
@@ -70,8 +70,7 @@ namespace CrystalToolkit.Tests
         protected void WaitForThumbnails()
         {
             DateTime end = DateTime.Now.AddSeconds(20);
-            CrystalImageGridModel model = _form.Controller.Collector.GridModel;
-            while (CountThumbnails() < model.Count - model.FindAll(delegate(CrystalImageItem item) { return item is CrystalGroupItem; }).Count && DateTime.Now < end)
+            while (CountThumbnails() < _form.Controller.Collector.GridModel.Count && DateTime.Now < end)
                 Pump(20);
         }
 

@@ -48,7 +48,7 @@ namespace Alletor.Crystal.Controls
 
         protected override void OnPaintBackground(PaintEventArgs e)
         {
-            if (_transparentMode || Width < 1 || Height < 1)
+            if (_transparentMode)
             {
                 base.OnPaintBackground(e);
                 return;

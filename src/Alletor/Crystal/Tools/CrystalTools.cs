@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.IO;
 using System.Reflection;
 
 namespace Alletor.Crystal.Tools
@@ -11,11 +10,7 @@ namespace Alletor.Crystal.Tools
 
         public static Image GetAssemblyImage(Assembly assembly, string imageName)
         {
-            Stream stream = assembly.GetManifestResourceStream(imageName);
-            if (stream == null)
-                return null;
-
-            return Image.FromStream(stream);
+            return Image.FromStream(assembly.GetManifestResourceStream(imageName));
         }
 
         /// <summary>
