@@ -23,7 +23,7 @@ namespace CrystalToolkit.Tests
             Assert.IsType<CrystalGroupItem>(model[0]);
             Assert.Equal("a.png", model[1].ImageName);
             Assert.Equal("b.png", model[2].ImageName);
-            Assert.Equal("sub", model[3].DisplayName);
+            Assert.Equal(Path.Combine(_folder, "sub"), ((CrystalGroupItem)model[3]).ImageLocation);
             Assert.Equal("c.png", model[4].ImageName);
             Assert.NotNull(model[4].ThumbnailImage);
             Assert.Same(model[1], controller.CurrentImage);

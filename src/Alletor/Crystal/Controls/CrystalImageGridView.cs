@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using Alletor.Crystal.Tools;
 
@@ -121,7 +122,7 @@ namespace Alletor.Crystal.Controls
                     Image headerImage = group.Collapsed ? _headerStyle.CollapsedImage : _headerStyle.ExpandedImage;
                     if (headerImage != null)
                         g.DrawImage(headerImage, rect.X, rect.Y, _headerStyle.HeaderSize.Width, _headerStyle.HeaderSize.Height);
-                    g.DrawString(group.DisplayName, Font, SystemBrushes.WindowText, rect.X + _headerStyle.HeaderSize.Width + 4, rect.Y + 4);
+                    g.DrawString(Path.GetFileName(group.ImageLocation), Font, SystemBrushes.WindowText, rect.X + _headerStyle.HeaderSize.Width + 4, rect.Y + 4);
                     g.DrawLine(SystemPens.ControlDark, rect.X, rect.Bottom - 1, rect.Right, rect.Bottom - 1);
                     continue;
                 }
