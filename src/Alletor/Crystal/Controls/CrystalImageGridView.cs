@@ -23,6 +23,7 @@ namespace Alletor.Crystal.Controls
         Rectangle[] _bounds = new Rectangle[0];
         List<int> _visibleImages = new List<int>();
         ToolTip _toolTip = new ToolTip();
+        StringFormat _captionFormat = new StringFormat();
 
         public event EventHandler CrystalImageClicked;
 
@@ -31,6 +32,8 @@ namespace Alletor.Crystal.Controls
             SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.Selectable, true);
             AutoScroll = true;
             BackColor = SystemColors.Window;
+            _captionFormat.Alignment = StringAlignment.Center;
+            _captionFormat.Trimming = StringTrimming.EllipsisCharacter;
         }
 
         public CrystalImageGridModel GridModel {
@@ -139,11 +142,8 @@ namespace Alletor.Crystal.Controls
                 {
                     g.DrawImage(item.ThumbnailImage, CrystalTools.FitRectangle(item.ThumbnailImage.Size, imageArea));
                 }
-                StringFormat format = new StringFormat();
-                format.Alignment = StringAlignment.Center;
-                format.Trimming = StringTrimming.EllipsisCharacter;
                 g.DrawString(item.DisplayName, Font, item.Selected ? SystemBrushes.HighlightText : SystemBrushes.WindowText,
-                             new RectangleF(rect.X, rect.Bottom - _textHeight, rect.Width, _textHeight), format);
+                             new RectangleF(rect.X, rect.Bottom - _textHeight, rect.Width, _textHeight), _captionFormat);
             }
         }
 

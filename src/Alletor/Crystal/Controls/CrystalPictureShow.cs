@@ -125,7 +125,7 @@ namespace Alletor.Crystal.Controls
             if (!_slideShowCollector.LoadImage(ref item))
                 return;
 
-            Image = item.FullImage;
+            SetImageInfo(new CrystalImageDisplayInfo(item.FullImage, item.ImageName));
             if (_slideShowItem != null && _slideShowItem != item)
                 _slideShowItem.FullImage = null;
             _slideShowItem = item;
