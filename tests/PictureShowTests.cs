@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Alletor.Crystal.Controls;
@@ -35,7 +36,7 @@ namespace CrystalToolkit.Tests
         }
 
         [Fact]
-        public void PanTracker_ShowsOnZoomScrollsByDragAndStaysClosed()
+        public void PanTracker_ShowsOnZoomScrollsByDragStaysClosedAndLetsTheAppExit()
         {
             MakeImage("a.png", 2000, 150);
             CrystalPictureShowController controller = Open(_folder);
@@ -61,6 +62,11 @@ namespace CrystalToolkit.Tests
             Assert.True(trackerForm.Visible);
             controller.CurrentViewMode = CrystalViewMode.SlideShowMode;
             Assert.False(trackerForm.Visible);
+
+            CancelEventArgs exit = new CancelEventArgs();
+            Application.Exit(exit);
+            Assert.False(exit.Cancel);
+            Assert.True(trackerForm.IsDisposed);
         }
 
         [Fact]

@@ -35,9 +35,11 @@ namespace Alletor.Crystal.Controls
         
         protected override void OnFormClosing(System.Windows.Forms.FormClosingEventArgs e)
             {            
+            if (e.CloseReason != CloseReason.UserClosing)
+                return;
             Hide( );
                         
-            // Cancelling the close keeps the form and its tracker alive, so the window can be
+            // Cancelling the user's close keeps the form and its tracker alive, so the window can be
             // shown again after being hidden.
             e.Cancel = true;
             StopTrackingEvent();

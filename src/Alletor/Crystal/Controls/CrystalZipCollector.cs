@@ -26,7 +26,11 @@ namespace Alletor.Crystal.Controls
                     return null;
 
                 if (_zipFile == null || _zipFile.Name != CompressedFileName)
+                {
+                    if (_zipFile != null)
+                        _zipFile.Close();
                     _zipFile = new ZipFile(CompressedFileName);
+                }
 
                 return _zipFile;
             }
@@ -98,6 +102,8 @@ namespace Alletor.Crystal.Controls
 
             PurgeImages();
 
+            if (_zipFile != null)
+                _zipFile.Close();
             _zipFile = null;
 
             if (UncompressFiles()) {
@@ -112,6 +118,8 @@ namespace Alletor.Crystal.Controls
         public override void Dispose() 
         {
             base.Dispose();
+            if (_zipFile != null)
+                _zipFile.Close();
             RemovedUncompressedFiles();
         }
     }
