@@ -166,9 +166,7 @@ namespace Alletor.Crystal.Controls {
 
         public virtual CrystalCollector CreateCollector(string sourcePath) 
         {
-            CrystalCollector collector = CrystalCollectorFactory.DefaultFactory.CreateCollector(sourcePath);
-
-            return collector;
+            return CrystalCollectorFactory.DefaultFactory.CreateCollector(sourcePath);
         }
 
         public virtual bool InitCollector(string sourcePath) 
