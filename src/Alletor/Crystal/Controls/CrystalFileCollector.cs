@@ -86,8 +86,8 @@ namespace Alletor.Crystal.Controls
                 {
                     using (Image image = Image.FromFile(item.ImagePath))
                     {
-                        Rectangle size = CrystalTools.FitRectangle(image.Size, new Rectangle(0, 0, _thumbnailSize, _thumbnailSize));
-                        item.ThumbnailImage = new Bitmap(image, Math.Max(size.Width, 1), Math.Max(size.Height, 1));
+                        Rectangle thumbnailBounds = CrystalTools.FitRectangle(image.Size, new Rectangle(0, 0, _thumbnailSize, _thumbnailSize));
+                        item.ThumbnailImage = new Bitmap(image, Math.Max(thumbnailBounds.Width, 1), Math.Max(thumbnailBounds.Height, 1));
                     }
                 }
                 catch (Exception)
